@@ -14,8 +14,4 @@ namespace Zentevo
   {try{Process.Start(new ProcessStartInfo(target){UseShellExecute=true})?.Dispose();}
    catch(Exception x){Log("Ссылка "+target+": "+x.Message);}}
  }
- static class RecorderControl
- {
-  public static bool Exit(Process process){return process.CloseMainWindow();}
- }
 }
