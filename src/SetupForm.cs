@@ -42,7 +42,7 @@ namespace Zentevo
   protected override void OnPaint(PaintEventArgs e){base.OnPaint(e);
    // Painting is scaled by the width of the first child control relative to 300, so the divider
    // line follows the scaled layout.
-   var old=e.Graphics.Save();float k=(float)Controls[0].Width/300f;
+   var old=e.Graphics.Save();float k=Controls[0].Width/300f;
    e.Graphics.TranslateTransform(AutoScrollPosition.X,AutoScrollPosition.Y);e.Graphics.ScaleTransform(k,k);
    using(var line=new Pen(Color.FromArgb(130,255,255,255)))e.Graphics.DrawLine(line,376,75,376,468);
    e.Graphics.Restore(old);}
@@ -93,7 +93,7 @@ namespace Zentevo
      // nothing is moved.
      if(!RecorderControl.Exit(process))throw new IOException("Закройте окно программы записи и повторите обновление.");
      // Waits up to 20 seconds per process on a worker thread so the form keeps repainting.
-     bool exited=await Task.Run(delegate{bool finished=process.WaitForExit(20000);return finished;});
+     bool exited=await Task.Run(delegate{return process.WaitForExit(20000);});
      if(!exited)throw new IOException("Дождитесь сохранения записи и повторите обновление.");
     }
     IProgress<int> reporter=new Progress<int>(delegate(int value){progress.Value=value;state.Text="Копирование файлов · "+value+"%";});
