@@ -87,8 +87,8 @@ namespace Zentevo
    state.Text="Подготавливаем программу…";
    try
    {state.Text="Закрываем предыдущую версию…";var old=Process.GetProcessesByName("ZentevoRecorder");
-    for(int i=0;i<old.Length;i++)
-    {var process=old[i];
+    foreach(var process in old)
+    {
      // If any running copy cannot be asked to exit, the install stops before extraction and
      // nothing is moved.
      if(!RecorderControl.Exit(process))throw new IOException("Закройте окно программы записи и повторите обновление.");
